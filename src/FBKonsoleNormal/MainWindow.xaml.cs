@@ -472,6 +472,10 @@ namespace FBKonsoleNormal {
             wProgInfo.ShowDialog ();
         }
 
+        private void mnClose_Click (object sender, RoutedEventArgs e) {
+            this.Close ();
+        }
+
         private void Window_Closing (object sender, CancelEventArgs e) {
             Basis.writeWindowPosition2Registry (this, MyRegistry.C_REG_ADR, "mainWindow");
         }
