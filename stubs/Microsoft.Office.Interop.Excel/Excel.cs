@@ -68,7 +68,7 @@ namespace Microsoft.Office.Interop.Excel
             this.Cells = new Range(this, 1, 1, int.MaxValue, int.MaxValue);
         }
 
-        public Range Cells { get; private set; }
+        internal Range Cells { get; private set; }
 
         public Range Range
         {
