@@ -567,7 +567,7 @@ namespace FBKonsoleNormal
 
         public static bool tryDecimal(string error, TextBox tItem, out decimal deci)
         {
-            if (!decimal.TryParse(tItem.Text.Trim().Replace(',', '.'), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out deci))
+            if (!decimal.TryParse(tItem.Text.Trim().Replace(',', '.'), NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out deci))
             {
                 Basis.ErrorMsg(error, "Hinweis");
                 tItem.Focus();
@@ -584,7 +584,7 @@ namespace FBKonsoleNormal
 
         public static bool tryDecimalPosNeg(string error, TextBox tItem, out decimal deci)
         {
-            if (!decimal.TryParse(tItem.Text.Trim().Replace(',', '.'), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out deci))
+            if (!decimal.TryParse(tItem.Text.Trim().Replace(',', '.'), NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out deci))
             {
                 Basis.ErrorMsg(error, "Hinweis");
                 tItem.Focus();
@@ -595,7 +595,7 @@ namespace FBKonsoleNormal
 
         public static bool tryDouble(string error, TextBox tItem, out double dValue)
         {
-            if (!double.TryParse(tItem.Text.Trim().Replace(',', '.'), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out dValue))
+            if (!double.TryParse(tItem.Text.Trim().Replace(',', '.'), NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out dValue))
             {
                 Basis.ErrorMsg(error, "Hinweis");
                 tItem.Focus();

@@ -5,6 +5,7 @@ using System.Data.SqlTypes;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -294,7 +295,7 @@ namespace FBKonsoleNormal {
             bool tableSchema = false;
             foreach (var sqlStatement in sqlStatements) {
                 if (sqlStatement.Trim ().Length > 0) {
-                    if (sqlStatement.ToLower ().IndexOf ("create") >= 0 || sqlStatement.ToLower ().IndexOf ("alter") >= 0 || sqlStatement.ToLower ().IndexOf ("drop") >= 0 || sqlStatement.ToLower ().IndexOf ("insert") >= 0 || sqlStatement.ToLower ().IndexOf ("update") >= 0 || sqlStatement.ToLower ().IndexOf ("delete") >= 0) {
+                    if (Regex.IsMatch (sqlStatement, @"\b(create|recreate|alter|drop|insert|update|delete)\b", RegexOptions.IgnoreCase)) {
                         dbs.changeDBS (sqlStatement);
                         tableSchema = true;
                     } else {
