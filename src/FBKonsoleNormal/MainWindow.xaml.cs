@@ -72,7 +72,7 @@ namespace FBKonsoleNormal {
         }
 
         private void setFontsize () {
-            this.FontSize =MyRegistry. Fontsize;// verwirklicht
+            this.FontSize = MyRegistry.Fontsize;
             foreach (MenuItem item in mainMenu.Items) {
                 SetFontsize (item);
             }
@@ -85,7 +85,7 @@ namespace FBKonsoleNormal {
         }
 
         private void SetFontsize (MenuItem menu) {
-            menu.FontSize =MyRegistry. Fontsize;// verwirklicht
+            menu.FontSize = MyRegistry.Fontsize;
             foreach (var item in menu.Items) {
                 if (item is System.Windows.Controls.MenuItem)
                     SetFontsize ((System.Windows.Controls.MenuItem) item);
@@ -109,7 +109,7 @@ namespace FBKonsoleNormal {
             dlg.RestoreDirectory = true;
             bool? result = dlg.ShowDialog ();
             if (result == true) {
-                filename = dlg.FileName.ToString ();
+                filename = dlg.FileName;
                 dbs.createDatabase  (filename);
                 openDataBase (filename);
             }
@@ -211,7 +211,7 @@ namespace FBKonsoleNormal {
             dlg.RestoreDirectory = true;
             bool? result = dlg.ShowDialog ();
             if (result == true) {
-                tInputSQL.Text = System.IO.File.ReadAllText (dlg.FileName.ToString ());
+                tInputSQL.Text = System.IO.File.ReadAllText (dlg.FileName);
             }
 
         }
@@ -229,7 +229,7 @@ namespace FBKonsoleNormal {
             dlg.RestoreDirectory = true;
             bool? result = dlg.ShowDialog ();
             if (result == true) {
-                System.IO.File.WriteAllText (dlg.FileName.ToString (), tInputSQL.Text);
+                System.IO.File.WriteAllText (dlg.FileName, tInputSQL.Text);
             }
 
         }
