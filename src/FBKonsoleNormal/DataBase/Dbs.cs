@@ -23,27 +23,27 @@ namespace FBKonsoleNormal.DataBase
         public void updateString(string table, string name, string item, string where)
         {
             string sql = "UPDATE " + table + " SET " + name + "='" + (item ?? "").Replace("'", "''") + "' " + where;
-            DataTable table2 = Dbs.dbs.selectDBS(sql);
+            Dbs.dbs.selectDBS(sql);
         }
         public void updateLong(string table, string name, long item, string where)
         {
             string sql = "UPDATE " + table + " SET " + name + "=" + item.ToString() + " " + where;
-            DataTable table2 = Dbs.dbs.selectDBS(sql);
+            Dbs.dbs.selectDBS(sql);
         }
         public void updateInt(string table, string name, int item, string where)
         {
             string sql = "UPDATE " + table + " SET " + name + "=" + item.ToString() + " " + where;
-            DataTable table2 = Dbs.dbs.selectDBS(sql);
+            Dbs.dbs.selectDBS(sql);
         }
         public void updateDouble(string table, string name, double item, string where)
         {
             string sql = "UPDATE " + table + " SET " + name + "=" + item.ToString("#0.00", CultureInfo.InvariantCulture) + " " + where;
-            DataTable table2 = Dbs.dbs.selectDBS(sql);
+            Dbs.dbs.selectDBS(sql);
         }
         public void updateDecimal(string table, string name, decimal item, string where)
         {
             string sql = "UPDATE " + table + " SET " + name + "=" + item.ToString("#0.00", CultureInfo.InvariantCulture) + " " + where;
-            DataTable table2 = Dbs.dbs.selectDBS(sql);
+            Dbs.dbs.selectDBS(sql);
         }
         public int getSequenzActualValue(string seqname)
         {
@@ -214,8 +214,7 @@ namespace FBKonsoleNormal.DataBase
 
         public DataTable getDataTyps(string sTable)
         {
-            DataTable dtbl = new DataTable("RELATIONS");
-            dtbl = GetSchema("Columns", new string[] { null, null, sTable, null });
+            DataTable dtbl = GetSchema("Columns", new string[] { null, null, sTable, null });
             return dtbl;
         }
 
