@@ -16,10 +16,7 @@ namespace FBKonsoleNormal
             int iWidth = ReadRegInt(regadr, title + "_Width1");
             int iHeight = ReadRegInt(regadr, title + "_Height1");
 
-            int PrimaryScreenWidth = (int)SystemParameters.PrimaryScreenWidth;
-            int PrimaryScreenHeight = (int)SystemParameters.PrimaryScreenHeight;
             int VirtualScreenLeft = (int)SystemParameters.VirtualScreenLeft;
-            int VirtualScreenWidth = (int)SystemParameters.VirtualScreenWidth;
             int VirtualScreenHeight = (int)SystemParameters.VirtualScreenHeight;
 
 			if (iTop > 0 && (iTop - (iHeight >> 1)) <= VirtualScreenHeight && iLeft >= VirtualScreenLeft && iWidth > 50)
@@ -80,7 +77,6 @@ namespace FBKonsoleNormal
                 return "";
             string text = input;
 
-			text = text.Replace("ä", "&#228;");
 			text = text.Replace("ä", "&#228;");
 			text = text.Replace("Ä", "&#196;");
 			text = text.Replace("ö", "&#246;");
@@ -618,7 +614,7 @@ namespace FBKonsoleNormal
                 tItem.Focus();
                 return false;
             }
-            else if (iValue < 0.0m)
+            else if (iValue < 0)
             {
                 Basis.ErrorMsg("Bitte geben Sie einen positiven Wert ein", "Hinweis");
                 tItem.Focus();
