@@ -31,7 +31,6 @@ namespace FBKonsoleNormal.Tests
             File.Delete(filename);
         }
 
-        // job 2: Neue Datenbank
         [Fact]
         public void createDatabaseMakesAnEmptyDatabaseAndReplacesAnOldOne()
         {
@@ -45,7 +44,7 @@ namespace FBKonsoleNormal.Tests
                 Assert.Equal(0, Convert.ToInt32(cmd.ExecuteScalar()));
         }
 
-        // jobs 3 and 4: the table list reads name and type from getTables, the field list name and type from getDataTyps.
+        // the table list reads name and type from getTables, the field list name and type from getDataTyps.
         // setFilename can't run here (it names a WPF type), so the connection it would open is handed to Dbs.
         [Fact]
         public void getTablesAndGetDataTypsGiveWhatTheListsRead()

@@ -5,7 +5,7 @@ namespace FBKonsoleNormal.Tests
 {
     public class MyRegistryTests
     {
-        // jobs 1 and 14: the font size chosen is there at the next start, a normal one when none is stored yet
+        // the font size chosen is there at the next start, a normal one when none is stored yet
         [Fact]
         public void FontsizeIsKeptInTheRegistry()
         {
